@@ -86,17 +86,17 @@ namespace StartAuto
             // 7·0.5 = -5.0, which is at or below -4.8, so the bottom thruster fires.
             double newSpeed = speed.Y - 7 * dt;
             if (newSpeed <= -4.8) engineBottom = $"nahoru=1"; else engineBottom = $"nahoru=0";
-            if (pos.X - Task.Settings.StartingPosition.X < 8)
+            if (pos.X - Task.Settings.LandingPoint.X < -8)
             {
                 double sp = speed.X;
-                if (Math.Abs(sp) < 4) engineLeft = $"doleva=1"; else engineLeft = $"doleva=0";
+                if (Math.Abs(sp) < 4) engineLeft = $"doprava=1"; else engineLeft = $"doprava=0";
                 if (sp < -4.8) engineLeft = $"doprava=1";
                 if (sp > 4.8) engineRight = $"doleva=1";
             }
-            else if (pos.X - Task.Settings.StartingPosition.X > 8)
+            else if (pos.X - Task.Settings.LandingPoint.X > 8)
             {
                 double sp = speed.X;
-                if (Math.Abs(sp) < 4) engineRight = $"doprava=1"; else engineRight = $"doprava=0";
+                if (Math.Abs(sp) < 4) engineRight = $"doleva=1"; else engineRight = $"doleva=0";
                 if (sp > 4.8) engineRight = $"doleva=1";
                 if (sp < -4.8) engineLeft = $"doprava=1";
             }
