@@ -67,14 +67,14 @@ namespace Task
                     // even text other than the two known results.
                     if (msgSplit.Length == 1)
                     {
-                        // MessageBox blocks this tick; the timer is stopped after the dialog is
-                        // dismissed.
+                        // The timer is stopped before the dialog: the dialog's message loop would
+                        // otherwise go on running ticks, each showing the dialog again.
+                        isDead = true;
+                        dt.Stop();
                         if (msgSplit[0] == "Zdar!")
                             MessageBox.Show("Přistání se zdařilo! Pro opětovný start klikněte na herní plochu");
                         else if (msgSplit[0] == "Krach!")
                             MessageBox.Show("Přistání se bohužel nezdařilo! Pro opětovný start klikněte na herní plochu");
-                        isDead = true;
-                        dt.Stop();
                         return;
                     }
                     else
