@@ -18,9 +18,9 @@ namespace StartAuto
         {
             args = new string[] { "http://127.0.0.1:8000", "0" };
             Task.Settings.Uri = new Uri(args[0]);
-            // Dots become commas so double.Parse reads the value under a comma-decimal culture.
-            // The same is done to every server response.
-            Task.Settings.MaxSpeed = double.Parse(args[1].Replace('.', ','));
+            // Dots become the current culture's decimal separator so double.Parse reads the value
+            // under any culture. The same is done to every server response.
+            Task.Settings.MaxSpeed = double.Parse(args[1].Replace(".", System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
             engineBottom = $"nahoru=0";
             engineLeft = $"doprava=0";
             engineRight = $"doleva=0";
@@ -29,7 +29,7 @@ namespace StartAuto
             using (var response = request.GetResponse())
             using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
             {
-                values = reader.ReadToEnd().Replace('.', ',')
+                values = reader.ReadToEnd().Replace(".", System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)
                     .Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                 Task.Settings.Id = uint.Parse(values[0]);
                 string[] position = values[1].Split(' ');
@@ -57,13 +57,12 @@ namespace StartAuto
             using (var response = request.GetResponse())
             using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
             {
-                string[] values = reader.ReadToEnd().Replace('.', ',')
+                string[] values = reader.ReadToEnd().Replace(".", System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)
                     .Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-                // A single-line reply carries no state, so the previous position, speed and fuel
-                // are kept.
+                // A single-line reply means the landing has ended, so the autopilot stops.
                 if (values.Length == 1)
                 {
-                    return;
+                    Environment.Exit(0);
                 }
                 Task.Settings.Id = uint.Parse(values[0]);
                 string[] position = values[1].Split(' ');

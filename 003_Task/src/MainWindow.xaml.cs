@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -60,9 +61,9 @@ namespace Task
             {
                 using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                 {
-                    // Turning '.' into ',' makes double.Parse work only under a culture whose
-                    // decimal separator is a comma.
-                    var msgSplit = sr.ReadToEnd().Replace('.', ',').Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                    // Turning '.' into the current culture's decimal separator makes double.Parse
+                    // work under any culture.
+                    var msgSplit = sr.ReadToEnd().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                     // A single line means the landing has ended. Any single line stops the timer,
                     // even text other than the two known results.
                     if (msgSplit.Length == 1)
@@ -126,7 +127,7 @@ namespace Task
             {
                 using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                 {
-                    var msgSplit = sr.ReadToEnd().Replace('.', ',').Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                    var msgSplit = sr.ReadToEnd().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                     Settings.Id = uint.Parse(msgSplit[0]);
 
                     var posSplit = msgSplit[1].Split(' ');
