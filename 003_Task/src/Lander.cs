@@ -57,7 +57,7 @@ namespace Task
                 Canvas.SetLeft(rect, (value.X - size.Width / 2) * SizeRatio + canvas.ActualWidth / 2);
                 // Canvas Y grows downward, so height is inverted. The 10 units raise the craft
                 // above the pad row. Reads rect.Height, so SizeRatio must be set before this.
-                Canvas.SetTop(rect, canvas.ActualHeight - (value.Y - 10) * SizeRatio - rect.Height);
+                Canvas.SetTop(rect, canvas.ActualHeight - (value.Y + 10) * SizeRatio - rect.Height);
 
                 // The line starts at the craft's reference point, 5 pixels above the bottom edge,
                 // matching the pad's top.
