@@ -12,7 +12,7 @@ namespace Tests
         static readonly DirectoryInfo output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\'));
         static readonly string root = output.Parent.Parent.Parent.Parent.FullName;
 
-        static Process Mono(string project, string exe)
+        static Process Mono(string project, string exe, string lang = "cs_CZ.UTF-8")
         {
             var info = new ProcessStartInfo("mono", exe)
             {
@@ -20,12 +20,15 @@ namespace Tests
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
             };
-            info.Environment["LANG"] = "cs_CZ.UTF-8";
+            info.Environment["LANG"] = lang;
             return Process.Start(info);
         }
 
-        [Fact]
-        public void AutopilotLandsTheFirstLanding()
+        // Under a comma-decimal culture and under a dot-decimal one: the autopilot lands and then stops.
+        [Theory]
+        [InlineData("cs_CZ.UTF-8")]
+        [InlineData("en_US.UTF-8")]
+        public void AutopilotLandsTheFirstLanding(string lang)
         {
             string result = null;
             var listening = new ManualResetEventSlim();
@@ -43,10 +46,11 @@ namespace Tests
                     };
                     server.BeginOutputReadLine();
                     Assert.True(listening.Wait(TimeSpan.FromSeconds(30)), "the stand-in did not start");
-                    autopilot = Mono("002_StartAuto", "StartAuto.exe");
+                    autopilot = Mono("002_StartAuto", "StartAuto.exe", lang);
                     autopilot.BeginOutputReadLine();
                     Assert.True(ended.Wait(TimeSpan.FromMinutes(2)), "landing 1 did not end");
                     Assert.Equal("1 Zdar!", result);
+                    Assert.True(autopilot.WaitForExit(10000), "the autopilot went on after the landing");
                 }
                 finally
                 {
