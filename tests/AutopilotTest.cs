@@ -46,7 +46,7 @@ namespace Tests
                     };
                     server.BeginOutputReadLine();
                     Assert.True(listening.Wait(TimeSpan.FromSeconds(30)), "the stand-in did not start");
-                    autopilot = Mono("002_StartAuto", "StartAuto.exe", lang);
+                    autopilot = Mono("StartAuto", "StartAuto.exe", lang);
                     autopilot.BeginOutputReadLine();
                     Assert.True(ended.Wait(TimeSpan.FromMinutes(2)), "landing 1 did not end");
                     Assert.Equal("1 Zdar!", result);
