@@ -34,7 +34,7 @@ namespace Task
             lunarLanderImg = new BitmapImage(new Uri("lunar_lander.png", UriKind.Relative));
             lander = new Lander(new ImageBrush(lunarLanderImg), new Point(50, 50), new Size(20, 20), myCanvas, 1);
 
-            var initState = InitializeLanding();
+            InitializeLanding();
 
             this.landingPoint = new Rectangle();
             landingPoint.Fill = Brushes.Black;
